@@ -2,7 +2,6 @@ namespace ImportSaftFac.Models
 {
     using System;
     using ImportSaftFac.Library;
-    using ImportSaftFac.Tools;
 
     /// <summary>
     /// Flat record for one VAT movement line, with the invoice and journal details carried as
