@@ -20,7 +20,7 @@ namespace ImportSaftFac
     /// </summary>
     [ClassInterface(ClassInterfaceType.AutoDual)]
     [ProgId("ImportSaftFac.ReadXml")]
-    class ReadXml
+    public class ReadXml
     {
         // XML Read
         public static XDocument doc;
