@@ -124,6 +124,8 @@ namespace ImportSaftFac
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
 
+            totalPaymentLines = 0;
+
             // Read Payment Header Details
             if (doc.Descendants(ns + "SourceDocuments").ToList().Descendants(ns + "Payments").Any())
             {
@@ -138,8 +140,7 @@ namespace ImportSaftFac
             }
 
 
-            // Holds the count from the previous call when the current document has no Payments, so
-            // a second document without payments can return a stale count.
+            // 0 when the current document has no Payments
             return totalPaymentLines;
         }
     }
