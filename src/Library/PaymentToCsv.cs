@@ -37,7 +37,7 @@ namespace ImportSaftFac.Library
             Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
 
             PaymentModel paymentModel = new PaymentModel();
-            StringBuilder csvFacts = new StringBuilder();
+            StringBuilder csvPayments = new StringBuilder();
 
             var xElements = doc.Descendants(ns.GetName("SourceDocuments"))
                 .Descendants(ns.GetName("Payments"))
@@ -45,7 +45,7 @@ namespace ImportSaftFac.Library
                 .ToList();
             // Counts rows written, not payments. For example, a payment with 2 methods and 3 lines
             // adds 5.
-            int poz = 0;
+            int totalRows = 0;
 
             foreach (XElement xe in xElements)
             {
@@ -130,7 +130,7 @@ namespace ImportSaftFac.Library
                         paymentModel.PaymentDate = dblQ + xeMethod.Element(ns.GetName("PaymentDate")).Value + dblQ;
                     }
 
-                    csvFacts.Append(
+                    csvPayments.Append(
                         paymentModel.Tipo + delimiter +
                         paymentModel.PaymentRefNo + delimiter +
                         paymentModel.Atcud + delimiter +
@@ -160,7 +160,7 @@ namespace ImportSaftFac.Library
                         paymentModel.InfoMp.ToString() +
                         crlf);
 
-                    poz++;
+                    totalRows++;
                     // Clear the method fields so that the next method row, or the line rows after
                     // it, do not repeat this method's mechanism, amount or date.
                     paymentModel.CleanMethod();
@@ -237,7 +237,7 @@ namespace ImportSaftFac.Library
 
                         }
 
-                        csvFacts.Append(
+                        csvPayments.Append(
                             paymentModel.Tipo + delimiter +
                             paymentModel.PaymentRefNo + delimiter +
                             paymentModel.Atcud + delimiter +
@@ -267,7 +267,7 @@ namespace ImportSaftFac.Library
                             paymentModel.InfoMp.ToString() +
                             crlf);
 
-                        poz++;
+                        totalRows++;
                         // Clear the line fields so that an optional Debit, Credit or Tax from this
                         // line does not leak into the next line.
                         paymentModel.CleanLine();
@@ -281,11 +281,11 @@ namespace ImportSaftFac.Library
 
             // WriteLine after text that already ends in crlf leaves one extra empty line at the
             // end of the file. It is not counted in the return value.
-            sw.WriteLine(csvFacts.ToString());
+            sw.WriteLine(csvPayments.ToString());
 
             sw.Close();
 
-            return poz;
+            return totalRows;
         }
     }
 }

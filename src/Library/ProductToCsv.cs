@@ -24,7 +24,7 @@ namespace ImportSaftFac.Library
             // Searches the whole document, not only MasterFiles, so any element named Product in
             // this namespace produces a row.
             var xElements = doc.Descendants(ns.GetName("Product")).ToList();
-            int poz = 0;
+            int totalRows = 0;
 
             foreach (XElement xe in xElements)
             {
@@ -52,7 +52,7 @@ namespace ImportSaftFac.Library
                     productModel.ProductNumberCode +
                     crlf);
 
-                poz++;
+                totalRows++;
             }
 
             var sw = new StreamWriter(csvFile);
@@ -63,7 +63,7 @@ namespace ImportSaftFac.Library
 
             sw.Close();
 
-            return poz;
+            return totalRows;
         }
     }
 }
