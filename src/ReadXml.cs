@@ -129,11 +129,11 @@ namespace ImportSaftFac
             // Read Payment Header Details
             if (doc.Descendants(ns + "SourceDocuments").ToList().Descendants(ns + "Payments").Any())
             {
-                foreach (XElement xmlDetail1 in doc.Descendants(ns + "Payments").ToList())
+                foreach (XElement xmlDetail in doc.Descendants(ns + "Payments").ToList())
                 {
-                    paymentEntries = int.Parse(xmlDetail1.Element(ns + "NumberOfEntries").Value);
-                    paymentDebit = Convert.ToDecimal(xmlDetail1.Element(ns + "TotalDebit").Value, CultureInfo.InvariantCulture);
-                    paymentCredit = Convert.ToDecimal(xmlDetail1.Element(ns + "TotalCredit").Value, CultureInfo.InvariantCulture);
+                    paymentEntries = int.Parse(xmlDetail.Element(ns + "NumberOfEntries").Value);
+                    paymentDebit = Convert.ToDecimal(xmlDetail.Element(ns + "TotalDebit").Value, CultureInfo.InvariantCulture);
+                    paymentCredit = Convert.ToDecimal(xmlDetail.Element(ns + "TotalCredit").Value, CultureInfo.InvariantCulture);
                 }
                 PaymentToCsv saveToCsv = new PaymentToCsv();
                 totalPaymentLines = saveToCsv.Save(doc, ns, csvFile);
